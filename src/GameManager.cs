@@ -420,9 +420,10 @@ public class GameManager : MonoBehaviour
             pUp = Input.mousePosition;
             
             // A click without dragging cannot define a plane, so nothing is cut and no cut is
-            // used. isCutting stays true until the next release.
+            // used.
             if(pUp == pDown)
             {
+                isCutting = false;
                 return;
             }
             
