@@ -99,9 +99,8 @@ public static class Program
             if (text != null && text.enabled) s.Append("text: " + text.text.Replace("\n", " ") + "\n");
         }
         if (Host.controls.Count > 0) s.Append("controls: " + string.Join(" | ", Host.controls) + "\n");
-        GameObject bar = GameObject.Find("ProgressBar");
-        if (bar != null && bar.GetComponent<ProgressBar>().bShow)
-            s.Append("progress " + bar.GetComponent<ProgressBar>().value.ToString("0.###") + ": " + string.Join(", ", Host.drawn) + "\n");
+        ProgressBar bar = GameObject.Find("ProgressBar")?.GetComponent<ProgressBar>();
+        if (bar != null && bar.bShow) s.Append("progress " + bar.value.ToString("0.###") + ": " + string.Join(", ", Host.drawn) + "\n");
         s.Append(Line());
         foreach (GameObject o in Host.objects.Where(o => o.active && (o.GetComponent<MeshFilter>() != null || o.rigidbody != null)))
         {

@@ -20,7 +20,12 @@ public class CutMeshTests
         return box;
     }
 
-    static float Side(Plane plane, Vector3 p) => Vector3.Dot(plane.normal, p) + plane.distance;
+    public static float Side(Plane plane, Vector3 p) => Vector3.Dot(plane.normal, p) + plane.distance;
+
+    // The plane of a stroke from (x0, y0) to (x1, y1), made as GameManager.CreatePlane makes it.
+    public static Plane Stroke(Camera camera, float x0, float y0, float x1, float y1) =>
+        new Plane(camera.ScreenToWorldPoint(new Vector3(x0, y0, camera.nearClipPlane)),
+            camera.ScreenToWorldPoint(new Vector3(x1, y1, camera.nearClipPlane)), camera.transform.position);
 
     [Fact]
     public void EachHalfLiesOnItsSideIsCappedAndFacesOutward()
@@ -73,10 +78,7 @@ public class CutMeshTests
         Vector3 s = camera.WorldToScreenPoint(box.transform.position);
         bool Check(float x0, float y0, float x1, float y1)
         {
-            Vector3 from = new Vector3(x0, y0, 0), to = new Vector3(x1, y1, 0);
-            var plane = new Plane(camera.ScreenToWorldPoint(new Vector3(x0, y0, camera.nearClipPlane)),
-                camera.ScreenToWorldPoint(new Vector3(x1, y1, camera.nearClipPlane)), eye.transform.position);
-            return CutMesh.Instance().CheckCut(box, plane, from, to);
+            return CutMesh.Instance().CheckCut(box, Stroke(camera, x0, y0, x1, y1), new Vector3(x0, y0, 0), new Vector3(x1, y1, 0));
         }
         Assert.True(Check(s.x - 150, s.y - 20, s.x + 150, s.y + 20));
         Assert.False(Check(s.x, s.y, s.x + 150, s.y + 20));

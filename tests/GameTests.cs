@@ -120,14 +120,12 @@ public class GameTests
     {
         Open(1);
         GameObject block = Find("Block");
-        Camera camera = Camera.main;
-        var plane = new Plane(camera.ScreenToWorldPoint(new Vector3(100, 404, 0.3f)),
-            camera.ScreenToWorldPoint(new Vector3(300, 404, 0.3f)), camera.transform.position);
+        Plane plane = CutMeshTests.Stroke(Camera.main, 100, 404, 300, 404);
         Assert.Contains("text: Cuts 2\n", Program.Run("drag 100 404 300 404"));
         Assert.True(block == null);
         Assert.Equal("Cut", Find("SoundManager").audio.clip.name);
         float[][] sides = Halves().Select(h => h.GetComponent<MeshFilter>().mesh.vertices
-            .Select(v => Vector3.Dot(plane.normal, v) + plane.distance).ToArray()).ToArray();
+            .Select(v => CutMeshTests.Side(plane, v)).ToArray()).ToArray();
         Assert.Equal(2, sides.Length);
         Assert.All(Halves(), h => Assert.Equal("CutMe", h.tag));
         Assert.True(sides[0].All(d => d > -1e-4f) && sides[1].All(d => d < 1e-4f));
