@@ -95,8 +95,8 @@ namespace UnityEngine
             Broadcast("FixedUpdate");
             foreach (var (a, b, enter) in collisions)
             {
-                Touch(a, b, enter);
-                Touch(b, a, enter);
+                a.SendMessage(enter ? "OnCollisionEnter" : "OnCollisionExit", new Collision { gameObject = b });
+                b.SendMessage(enter ? "OnCollisionEnter" : "OnCollisionExit", new Collision { gameObject = a });
             }
             collisions.Clear();
             Broadcast("Update");
@@ -118,13 +118,6 @@ namespace UnityEngine
                 loads.RemoveAt(0);
             }
             return loaded;
-        }
-
-        static void Touch(GameObject to, GameObject other, bool enter)
-        {
-            if (!to.active) return;
-            foreach (var b in to.GetComponents<MonoBehaviour>())
-                Invoke(b, enter ? "OnCollisionEnter" : "OnCollisionExit", new Collision { gameObject = other });
         }
 
         // A scene's scripts wake after the whole scene is built; one added later wakes at once.
