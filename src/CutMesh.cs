@@ -427,7 +427,7 @@ public class CutMesh
 			{
 				Debug.Log( "b" );
 				newTriangles.Add( this.index[i[check1]] );	
-				newTriangles.Add( this.index[i[index[0]]] );	
+				newTriangles.Add( this.index[i[index[1]]] );	
 				
 				int indexIntersectionPointIndex;
 				indexIntersectionPointIndex = -1;
@@ -550,8 +550,8 @@ public class CutMesh
 				}
 				newTriangles.Add( maxIndex + indexIntersection[indexIntersectionPointIndex] );
 				
-				newTriangles.Add( this.index[i[index[0]]] );
 				newTriangles.Add( this.index[i[check2]] );	
+				newTriangles.Add( this.index[i[index[0]]] );
 			}
 		}
 	}

@@ -610,7 +610,7 @@ public class GameManager : MonoBehaviour
         TextTotalScore.text = "Total\nScore\n" + ScoreManager.TOTAL_SCORE;
         TextLevel.text = "LEVEL " + (GetLevel() + 1) + "\n-------------";
         // Lengthens the underline for two-digit level numbers.
-        if (GetLevel() > 9)
+        if (GetLevel() >= 9)
         {
             TextLevel.text += "--";
         }

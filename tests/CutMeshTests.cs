@@ -55,6 +55,25 @@ public class CutMeshTests
         }
         // Closed halves: together they hold the whole 2 x 1 x 1.5 box.
         Assert.Equal(3f, volume, 3);
+
+        // A plane a hair inside an end of a long box meets the edges from the far end exactly at
+        // the near corners: the sliver uses only its own vertices and its long faces still face out.
+        box.transform.position = new Vector3();
+        box.transform.rotation = Quaternion.Euler(0, 0, 0);
+        box.transform.localScale = new Vector3(8, 1, 1);
+        foreach (float x in new[] { 3.9999998f, -3.9999998f })
+        {
+            Mesh end = CutMesh.Instance().GetPositiveHalf(box, new Plane(new Vector3(x, 0, 0), new Vector3(x, x, 0), new Vector3(x, 0, 1)));
+            Vector3[] v = end.vertices;
+            int[] t = end.triangles;
+            Assert.All(t, k => Assert.InRange(k, 0, v.Length - 1));
+            for (int i = 0; i < t.Length; i += 3)
+            {
+                Vector3 a = v[t[i]], b = v[t[i + 1]], c = v[t[i + 2]], n = Vector3.Cross(b - a, c - a);
+                if (a.y == b.y && a.y == c.y) Assert.True(n.y * a.y >= 0);
+                if (a.z == b.z && a.z == c.z) Assert.True(n.z * a.z >= 0);
+            }
+        }
     }
 
     [Fact]
