@@ -183,6 +183,8 @@ public class GameTests
         Open(1);
         Transform camera = Camera.main.transform, center = Find("SceneCenter").transform;
         Vector3 orbit = Quaternion.Euler(0, 20, 0) * new Vector3(0, 0, -10);
+        // A click without a drag ends its stroke, so the Control drag after it turns the view.
+        Program.Run("drag 400 300 400 300");
         Program.Run("ctrl-drag 400 300 500 300");
         Program.Run("wait 1");
         Assert.Equal(orbit, camera.position);
