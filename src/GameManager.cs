@@ -22,7 +22,7 @@ public class GameManager : MonoBehaviour
 
     protected Vector3 pDown;
     protected Vector3 pUp;
-    protected Vector3 pDownRight;
+    protected Vector3 pDownRotation;
     protected Vector3 pDownMiddle;
     protected Vector3 orgPan;
 
@@ -496,31 +496,31 @@ public class GameManager : MonoBehaviour
         }
     }
 
-    void ProcessRightMouse()
+    void ProcessRotation()
     {
         if (isCutting)
         {
             return;
         }
 
-        // Uses the left button with Left Control held, not the real right button.
+        // Turns with the left button while Left Control is held.
         if (!isRotating && !Input.GetKey(KeyCode.LeftControl))
         {
             return;
         }
         
-        // Right-mouse: down
+        // Rotating: down
         if (Input.GetMouseButtonDown (0)) 
         {
-            pDownRight 		= Input.mousePosition;
+            pDownRotation 		= Input.mousePosition;
             isRotating 		= true;
         }
         
-        // Right-Mouse: pressing
+        // Rotating: pressing
         if (Input.GetMouseButton (0) && isRotating) {
             
-            float deltaX = Input.mousePosition.x - pDownRight.x;
-            float deltaY = Input.mousePosition.y - pDownRight.y;
+            float deltaX = Input.mousePosition.x - pDownRotation.x;
+            float deltaY = Input.mousePosition.y - pDownRotation.y;
             
             Transform camera = Camera.main.transform;
             // The drag is only a preview; x and y are committed on release. 0.2 degrees per pixel,
@@ -533,11 +533,11 @@ public class GameManager : MonoBehaviour
             camera.position = position;
         }
         
-        // Right-mouse: up
+        // Rotating: up
         if (Input.GetMouseButtonUp (0) && isRotating) {
             
-            float deltaX = Input.mousePosition.x - pDownRight.x;
-            float deltaY = Input.mousePosition.y - pDownRight.y;
+            float deltaX = Input.mousePosition.x - pDownRotation.x;
+            float deltaY = Input.mousePosition.y - pDownRotation.y;
 
             x -= deltaY*0.2f;
             y += deltaX*0.2f;
@@ -627,7 +627,7 @@ public class GameManager : MonoBehaviour
         }
         
         ProcessLeftMouse();
-        ProcessRightMouse();
+        ProcessRotation();
         ProcessMiddleMouse();
     }
 
