@@ -197,19 +197,19 @@ public class CutMesh
 			Vector3 wholeLine	= vertices[i[k]] - vertices[i[j]];
 			Vector3 part		= point - vertices[i[j]];
 			
-			// This is the plain fraction along the edge: 0 at corner j, 1 at corner k. For
-			// example, 0.25 gives UV = 0.75*uv[j] + 0.25*uv[k].
-			float sqrRate = Mathf.Sqrt( part.sqrMagnitude / wholeLine.sqrMagnitude );
+			// The fraction along the edge: 0 at corner j, 1 at corner k. For example, 0.25 gives
+			// UV = 0.75*uv[j] + 0.25*uv[k].
+			float rate = Mathf.Sqrt( part.sqrMagnitude / wholeLine.sqrMagnitude );
 			
-			if( sqrRate < 1f )
+			if( rate < 1f )
 			{
 				intersectionPoint[counter]				= point;
-				intersectionPointUV[counter]			= ( 1.0f - sqrRate ) * uv[i[j]] + sqrRate * uv[i[k]];
+				intersectionPointUV[counter]			= ( 1.0f - rate ) * uv[i[j]] + rate * uv[i[k]];
 				index[counter]							= j;
 				normalFlag[counter]						= false;
 				counter++;
 			}
-			else if( sqrRate == 1f )
+			else if( rate == 1f )
 			{
 				intersectionPoint[counter]				= vertices[i[k]];
 				intersectionPointUV[counter]			= uv[i[k]];
@@ -754,9 +754,9 @@ public class CutMesh
 		Vector3 wholeLine	= vertices[triangles[i2]] - vertices[triangles[i1]];
 		Vector3 part		= point - vertices[triangles[i1]];
 		
-		float sqrRate = Mathf.Sqrt( part.sqrMagnitude / wholeLine.sqrMagnitude );
+		float rate = Mathf.Sqrt( part.sqrMagnitude / wholeLine.sqrMagnitude );
 
-		if( sqrRate < 1f )
+		if( rate < 1f )
 		{
 			point = Camera.main.WorldToScreenPoint( point );
 			
