@@ -369,8 +369,7 @@ public class CutMesh
 			else if( normalFlag[0] == false && normalFlag[1] == false )
 			{
 				Debug.Log( "a" );
-				int indexIntersectionPointIndex;
-				indexIntersectionPointIndex = -1;
+				int indexIntersectionPointIndex = -1;
 				
 				if( index[0] == 0 )
 				{
@@ -429,8 +428,7 @@ public class CutMesh
 				newTriangles.Add( this.index[i[check1]] );	
 				newTriangles.Add( this.index[i[index[1]]] );	
 				
-				int indexIntersectionPointIndex;
-				indexIntersectionPointIndex = -1;
+				int indexIntersectionPointIndex = -1;
 				
 				if( index[1] == 0 )
 				{
