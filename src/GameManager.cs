@@ -559,10 +559,9 @@ public class GameManager : MonoBehaviour
         {
             Vector3 a = Camera.main.ScreenToWorldPoint(new Vector3(pDownMiddle.x,		pDownMiddle.y,		Distance));
             Vector3 b = Camera.main.ScreenToWorldPoint(new Vector3(Input.mousePosition.x,	Input.mousePosition.y, Distance));
-            Transform target = Target.transform;
             // Pans the orbit centre by the drag measured at the camera's distance, so the scene
             // follows the cursor at that depth.
-            target.position = orgPan + (a-b);
+            Target.position = orgPan + (a-b);
 
             UpdateCamera();
 
@@ -573,11 +572,9 @@ public class GameManager : MonoBehaviour
     {
         if(Event.current != null && Event.current.type == EventType.ScrollWheel)
         {
-            Event a = Event.current;
-            
             // Half a unit per scroll step; Distance is not clamped, so it can reach zero or go
             // negative.
-            Distance += a.delta.y * 0.5f;
+            Distance += Event.current.delta.y * 0.5f;
             
             Transform camera = Camera.main.transform;
 

@@ -44,7 +44,7 @@ public class ProgressBar : MonoBehaviour {
 		Rect rectFore = new Rect( x + offsetX, y + offsetY, value * fullForegroundWidth, fullForegroundHeight );
 		GUI.DrawTexture( rectFore, ForegroundTexture, ScaleMode.StretchToFill );
 
-		Rect rectBack = new Rect( x, y, (float) BackgroundTexture.width, (float) BackgroundTexture.height );
+		Rect rectBack = new Rect( x, y, BackgroundTexture.width, BackgroundTexture.height );
 		GUI.DrawTexture( rectBack, BackgroundTexture );
 	}
 
