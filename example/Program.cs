@@ -4,8 +4,8 @@ using System.Text;
 using UnityEngine;
 
 /// <summary>
-/// The one short example: starts the game as the engine would, turns each typed command into the
-/// user's input for the frames it takes, and prints what the screen shows after them.
+/// Starts the game as the engine would, turns each typed command into the user's input for the
+/// frames it takes, and prints what the screen shows after them.
 /// </summary>
 public static class Program
 {

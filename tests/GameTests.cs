@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Each job of ../shared/jobs.md through the example's scenes and commands, as the program runs them.
+// What the game does, through the example's scenes and commands, as the program runs them.
 public class GameTests
 {
     // Starts the program anew and opens the level select (0) or a level.
